@@ -106,15 +106,17 @@ namespace iTranslatorNet
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
 
             // Any failure yields an empty string: network errors, a non-OK status or JSON that
-            // does not match the classes below. The caller then shows an empty output box rather
-            // than an error.
+            // does not match the classes below. An exception is also shown in a message box.
             try
             {
+                string rawResult;
                 //responseを用意する
-                HttpWebResponse res = (HttpWebResponse)req.GetResponse();
-
+                using (HttpWebResponse res = (HttpWebResponse)req.GetResponse())
                 //JSON結果の読み込み
-                string rawResult = new StreamReader(res.GetResponseStream()).ReadToEnd();
+                using (StreamReader reader = new StreamReader(res.GetResponseStream()))
+                {
+                    rawResult = reader.ReadToEnd();
+                }
                 //JSONのデータをデータ型に変換する
                 GoogleAjaxResponse<TranslationResponse> result = serializer.Deserialize<GoogleAjaxResponse<TranslationResponse>>(rawResult);
 
@@ -129,8 +131,9 @@ namespace iTranslatorNet
                     //〜〜取得できていないならからっぽを返す
                     return string.Empty;
                 }
-            }catch{
-                //〜〜例外が発生したならからっぽ
+            }catch(Exception ex){
+                //〜〜例外が発生したならメッセージボックスで表示し、からっぽ
+                MessageBox.Show(ex.Message);
                 return string.Empty;
             }
         }
@@ -326,8 +329,8 @@ namespace iTranslatorNet
         private void buttonVoiceInput_Click(object sender, RoutedEventArgs e)
         {
             // Both branches depend on the flag being flipped once at the end of this method.
-            // Adding a return inside a branch would leave the button label and the flag out of
-            // step.
+            // Only a failed start returns early, after putting the label and handlers back, so
+            // the flag stays false.
             if (!isVoiceStarted)
             {
                 //〜〜フラグが立っていない場合
@@ -343,8 +346,8 @@ namespace iTranslatorNet
                 //音声認識が終了した時に実行する処理を登録
                 sre.RecognizeCompleted += RecognizeCompleted;
 
-                // An InvalidOperationException here is swallowed, for example when no input device
-                // is available. The button still reads Stop and the flag is still set to true.
+                // An InvalidOperationException here, for example when no input device is available
+                // or the recognizer is still busy after a stop, is shown and the start is undone.
                 try
                 {
                     //デフォルトのオーディオデバイスを入力元に設定する
@@ -352,8 +355,13 @@ namespace iTranslatorNet
                     //音声の認識を非同期に開始する
                     sre.RecognizeAsync(RecognizeMode.Single);
                 }
-                catch (InvalidOperationException)
+                catch (InvalidOperationException ex)
                 {
+                    MessageBox.Show(ex.Message);
+                    buttonVoiceInput.Content = "音声入力(Input)";
+                    sre.SpeechRecognized -= Recognized;
+                    sre.RecognizeCompleted -= RecognizeCompleted;
+                    return;
                 }
             }
             else
