@@ -286,7 +286,7 @@ namespace iTranslatorNet
         }
 
         //〜〜言語変換ボタンがクリックされた時の処理
-        private void converButton_Click(object sender, RoutedEventArgs e)
+        private void convertButton_Click(object sender, RoutedEventArgs e)
         {
             //〜〜入力文章の欄と出力文章の欄を空にする
             textInput.Text = "" ;
